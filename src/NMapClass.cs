@@ -140,13 +140,14 @@ namespace GNMAPI
                                 }
                             }
 
-                            Mat matImg = new Mat(rows, cols, DepthType.Cv8U, 1);
+                            // Each column of the map is one row of the Mat.
+                            Mat matImg = new Mat(cols, rows, DepthType.Cv8U, 1);
                             matImg.SetTo(bytePixels);
                             // Stretches the bytes to the full 0..255 range and applies the Jet
                             // colour map, giving a three-channel image.
                             Mat img = myImagesc(matImg);
                             Bitmap lolo = img.ToImage<Bgr, byte>().ToBitmap();
-                            // A 90 degree turn swaps width and height in the returned bitmap.
+                            // A 90 degree turn brings the map upright: cols wide and rows high.
                             finalRet.Add(Rotate(lolo,90));
                             break;
                         case MWNumericType.Single:
