@@ -43,8 +43,8 @@ namespace GNMAPI
             isHaveParameter = true;
             isHaveChart = false;
             parameterNamesList = new string[] { "Blocksize" };
-            parameterMaxList = new int[] { 1 };
-            parameterMinList = new int[] { 256 };
+            parameterMaxList = new int[] { 256 };
+            parameterMinList = new int[] { 1 };
             defaultParameterList = new int[] { 8 };
             retCharts = new List<TypeDefine.retChart>();
             retChartNo = 0;

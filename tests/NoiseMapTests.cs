@@ -31,9 +31,22 @@ public class NoiseMapTests
     }
 
     [Fact]
+    public void DeclaresBlocksizeAndNoCharts()
+    {
+        NMapClass plugin = new NMapClass();
+        Assert.Equal(new[] { "Blocksize" }, plugin.parameterNamesList);
+        Assert.Equal(new[] { 1 }, plugin.parameterMinList);
+        Assert.Equal(new[] { 256 }, plugin.parameterMaxList);
+        Assert.Equal(new[] { 8 }, plugin.defaultParameterList);
+        Assert.False(plugin.isHaveChart);
+        Assert.Equal(0, plugin.GetChartNo());
+    }
+
+    [Fact]
     public void ProcessMapsTheNoisiestQuarterInRed()
     {
         NMapClass plugin = new NMapClass();
+        Assert.InRange(plugin.defaultParameterList[0], plugin.parameterMinList[0], plugin.parameterMaxList[0]);
         string path = MakeImage(192, 128, (x, y) => x < 96 && y < 64 ? 30 : 5);
         List<Bitmap> maps = plugin.Process(path);
         Bitmap map = Assert.Single(maps);
