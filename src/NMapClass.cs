@@ -146,9 +146,14 @@ namespace GNMAPI
                             // Stretches the bytes to the full 0..255 range and applies the Jet
                             // colour map, giving a three-channel image.
                             Mat img = myImagesc(matImg);
-                            Bitmap lolo = img.ToImage<Bgr, byte>().ToBitmap();
+                            Image<Bgr, byte> image = img.ToImage<Bgr, byte>();
+                            Bitmap lolo = image.ToBitmap();
                             // A 90 degree turn brings the map upright: cols wide and rows high.
                             finalRet.Add(Rotate(lolo,90));
+                            lolo.Dispose();
+                            image.Dispose();
+                            img.Dispose();
+                            matImg.Dispose();
                             break;
                         case MWNumericType.Single:
                             
@@ -156,6 +161,7 @@ namespace GNMAPI
                             break;
                     }
                 }
+                result.Dispose();
                 return finalRet;
             }
             catch (Exception e)
@@ -234,15 +240,15 @@ namespace GNMAPI
 
             //计算偏移量  
 
-            Point Offset = new Point((W - w) / 2, (H - h) / 2);
+            PointF Offset = new PointF((W - w) / 2f, (H - h) / 2f);
 
             //构造图像显示区域：让图像的中心与窗口的中心点一致  
 
-            Rectangle rect = new Rectangle(Offset.X, Offset.Y, w, h);
+            RectangleF rect = new RectangleF(Offset.X, Offset.Y, w, h);
 
             //原图的中心点  
 
-            Point center = new Point(rect.X + rect.Width / 2, rect.Y + rect.Height / 2);
+            PointF center = new PointF(rect.X + rect.Width / 2, rect.Y + rect.Height / 2);
 
             g.TranslateTransform(center.X, center.Y);
 
@@ -280,6 +286,7 @@ namespace GNMAPI
             src.ConvertTo(imgCov, Emgu.CV.CvEnum.DepthType.Cv8U, a, b);
             Emgu.CV.Mat RGBimgCov = new Mat(src.Cols, src.Rows, Emgu.CV.CvEnum.DepthType.Cv8U, 1);
             CvInvoke.ApplyColorMap(imgCov, RGBimgCov, Emgu.CV.CvEnum.ColorMapType.Jet);
+            imgCov.Dispose();
 
             return RGBimgCov;
         }

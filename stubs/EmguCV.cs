@@ -30,7 +30,7 @@ namespace Emgu.CV.Structure
 
 namespace Emgu.CV
 {
-    public class Mat
+    public class Mat : IDisposable
     {
         internal byte[] Data;
 
@@ -71,9 +71,14 @@ namespace Emgu.CV
         {
             return new Image<TColor, TDepth>(this);
         }
+
+        public void Dispose()
+        {
+            Data = null;
+        }
     }
 
-    public class Image<TColor, TDepth>
+    public class Image<TColor, TDepth> : IDisposable
     {
         private readonly Mat mat;
 
@@ -94,6 +99,11 @@ namespace Emgu.CV
                 }
             }
             return bitmap;
+        }
+
+        // The image shares the Mat's data and holds nothing of its own.
+        public void Dispose()
+        {
         }
     }
 

@@ -19,13 +19,18 @@ namespace MathWorks.MATLAB.NET.Arrays
         Real
     }
 
-    public class MWArray
+    public class MWArray : IDisposable
     {
         public int[] Dimensions { get; protected set; }
 
         public int NumberofDimensions
         {
             get { return Dimensions.Length; }
+        }
+
+        // The values are managed; there is no native memory to release.
+        public void Dispose()
+        {
         }
     }
 

@@ -43,7 +43,7 @@ public class NoiseMapTests
     }
 
     [Fact]
-    public void ProcessMapsTheNoisiestQuarterInRed()
+    public void ProcessMapsTheNoisiestBlocksInRed()
     {
         NMapClass plugin = new NMapClass();
         Assert.InRange(plugin.defaultParameterList[0], plugin.parameterMinList[0], plugin.parameterMaxList[0]);
@@ -62,6 +62,14 @@ public class NoiseMapTests
             }
         }
         Assert.True(hot > 0 && cool > 0, "red-blue balance: " + hot + " top left, " + -cool + " bottom right");
+
+        // Sides that differ by an odd number of blocks: 8 x 11, noisy in the top row only.
+        Bitmap tall = Assert.Single(plugin.Process(MakeImage(128, 176, (x, y) => y < 16 ? 30 : 5)));
+        Assert.Equal(8, tall.Width);
+        for (int x = 0; x < 8; x++)
+        {
+            Assert.True(tall.GetPixel(x, 0).R > tall.GetPixel(x, 0).B && tall.GetPixel(x, 10).B > tall.GetPixel(x, 10).R);
+        }
     }
 
     [Fact]
