@@ -81,17 +81,17 @@ namespace GNMAPI
                 else
                     return new List<Bitmap>();
                 List<Bitmap> finalRet = new List<Bitmap>();
-                int tmp = 8;
+                int blockSize = 8;
 
                 // Only the first entry is used as the block size; with no array the default of 8
                 // applies.
-                if (para != null) tmp = para[0];
+                if (para != null) blockSize = para[0];
 
 
                 GNMClass gNM = new GNMClass();
            
 
-                MWArray result=gNM.GetNoiseMap(image_tmp, (double)tmp);
+                MWArray result=gNM.GetNoiseMap(image_tmp, blockSize);
 
 
 
