@@ -147,10 +147,10 @@ namespace GNMAPI
                             // colour map, giving a three-channel image.
                             Mat img = myImagesc(matImg);
                             Image<Bgr, byte> image = img.ToImage<Bgr, byte>();
-                            Bitmap lolo = image.ToBitmap();
+                            Bitmap bitmap = image.ToBitmap();
                             // A 90 degree turn brings the map upright: cols wide and rows high.
-                            finalRet.Add(Rotate(lolo,90));
-                            lolo.Dispose();
+                            finalRet.Add(Rotate(bitmap,90));
+                            bitmap.Dispose();
                             image.Dispose();
                             img.Dispose();
                             matImg.Dispose();
