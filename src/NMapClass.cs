@@ -190,11 +190,11 @@ namespace GNMAPI
             // order.
             double[] data = (double[])doubleArray.Clone();
             Array.Sort(data);
-            double dataMax = data[0];
-            double dataMin = data[doubleArray.Length - 1];
+            double dataMin = data[0];
+            double dataMax = data[doubleArray.Length - 1];
             for (int i = 0; i < doubleArray.Length; i++)
             {
-                doubleArray[i] = (doubleArray[i] - dataMax) * 255.0 / (dataMin - dataMax);
+                doubleArray[i] = (doubleArray[i] - dataMin) * 255.0 / (dataMax - dataMin);
                 if (doubleArray[i] == 0)
                 {
                     doubleArray[i] = 1;
