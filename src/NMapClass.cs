@@ -164,7 +164,7 @@ namespace GNMAPI
                 result.Dispose();
                 return finalRet;
             }
-            catch (Exception e)
+            catch (Exception)
             {
 
                 return new List<Bitmap>();
